@@ -190,8 +190,7 @@ public class SurvivalManager : MonoBehaviour
         else
         {
             int meilleurScore = recupererBestScore();
-            // A stored best that reads as 0 is never replaced.
-            if(score > meilleurScore && meilleurScore != 0)
+            if(score > meilleurScore)
             {
                 scoreText.text = "New HighScore";
                 PlayerPrefs.SetString(EncryptorDecryptor.EncryptDecrypt("BestScore"), EncryptorDecryptor.EncryptDecrypt(score.ToString()));

@@ -42,6 +42,17 @@ public class challengesLevelManager : MonoBehaviour
 
     }
 
+    // A level is unlocked while its flag is above 0; a win raises the next one and keeps the stars
+    // (1 to 3) under the same name.
+    public void LoadLevelByName(string nomLevel)
+    {
+        if (PlayerPrefs.GetInt(nomLevel, 0) > 0)
+        {
+            afficherLoadingImage();
+            SceneManager.LoadScene(nomLevel);
+        }
+    }
+
     public void afficherLoadingImage()
     {
         if (loadingImage != null)
