@@ -206,7 +206,7 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Vector3 forward = new Vector3(0, 0, 1);
-        public Transform parent { get; private set; }
+        Transform parent;
         readonly List<Transform> children = new List<Transform>();
 
         public int childCount => children.Count;
