@@ -56,10 +56,16 @@ public static class Program
     /// <summary>A quick swipe of 100 px in that direction: Began, then Ended a few frames later.</summary>
     public static void Swipe(int direction)
     {
+        Swipe(sens[direction] * 100, 0.1f);
+    }
+
+    /// <summary>A touch that begins, and ends moved by deplacement after duree seconds.</summary>
+    public static void Swipe(Vector2 deplacement, float duree)
+    {
         Vector2 debut = new Vector2(500, 500);
         Host.Frame(new Touch { phase = TouchPhase.Began, position = debut });
-        Host.Run(0.1f);
-        Host.Frame(new Touch { phase = TouchPhase.Ended, position = debut + sens[direction] * 100 });
+        Host.Run(duree);
+        Host.Frame(new Touch { phase = TouchPhase.Ended, position = debut + deplacement });
     }
 
     /// <summary>A pointer press and click on the object, as the event system delivers them.</summary>

@@ -101,10 +101,7 @@ namespace UnityEngine
             scenes[index].build();
             building = false;
             trace?.Invoke("Scene " + scenes[index].name + " loaded");
-            foreach (GameObject go in objects.ToArray())
-            {
-                foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToArray()) go.Wake(b);
-            }
+            foreach (GameObject go in objects.ToArray()) go.WakeAll();
         }
     }
 
@@ -134,7 +131,7 @@ namespace UnityEngine
                 copy.components.Add(clone);
             }
             Host.Trace(copy, " appears");
-            foreach (MonoBehaviour b in copy.components.OfType<MonoBehaviour>().ToArray()) copy.Wake(b);
+            copy.WakeAll();
             return copy;
         }
 
@@ -169,6 +166,11 @@ namespace UnityEngine
             if (active == value) return;
             active = value;
             Host.Trace(this, value ? " shown" : " hidden");
+            WakeAll();
+        }
+
+        internal void WakeAll()
+        {
             foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToArray()) Wake(b);
         }
 

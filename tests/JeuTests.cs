@@ -63,13 +63,6 @@ public class JeuTests
         Assert.True(fin());
     }
 
-    static void Glisser(Vector2 fin, float duree)
-    {
-        Host.Frame(new Touch { phase = TouchPhase.Began, position = Vector2.zero });
-        Host.Run(duree);
-        Host.Frame(new Touch { phase = TouchPhase.Ended, position = fin });
-    }
-
     [Fact]
     public void StrikingEnemiesReachesTheGoalWithStarsAndUnlocksTheNextLevel()
     {
@@ -229,10 +222,10 @@ public class JeuTests
         Attendre(() => Vulnerables().Any());
         NinjaEnemyScript e = Vulnerables().First();
         Vector2 axe = Program.sens[e.buttonToHit];
-        Glisser(axe * 100, 0.6f);
-        Glisser(axe * 40, 0.1f);
+        Program.Swipe(axe * 100, 0.6f);
+        Program.Swipe(axe * 40, 0.1f);
         Assert.True(e.vulnerable);
-        Glisser(axe * 80 + Program.sens[(e.buttonToHit + 1) % 4] * 60, 0.1f);
+        Program.Swipe(axe * 80 + Program.sens[(e.buttonToHit + 1) % 4] * 60, 0.1f);
         Assert.True(e == null);
         Assert.Equal(10, Vies);
     }
