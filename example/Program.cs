@@ -21,6 +21,8 @@ public static class Program
         Host.trace = Console.WriteLine;
         Scenes.Enregistrer();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "MainMenu");
+        // The scene loads at the end of the first frame and starts in the second, before any input.
+        Host.Frame();
         Host.Frame();
         string ligne;
         while (!Host.quitRequested && (ligne = Console.ReadLine()) != null)

@@ -233,9 +233,9 @@ public class Spawner : MonoBehaviour
 
 		majScorePerEnemy();
 
-		// Unlike normalSpawn there is no count check, so Random.Range on an empty list would make
-		// the index lookup throw.
-		for (int i = 0; i < nbreSpawnSimultane; i++)
+		// Unlike normalSpawn there is no count check beforehand: it spawns on as many free points as
+		// there are, up to nbreSpawnSimultane.
+		for (int i = 0; i < nbreSpawnSimultane && spawnPointsDispo.Count > 0; i++)
 		{
 			int indexSpawnPointListe = Random.Range(0, spawnPointsDispo.Count);
 			int numSpawnPoint = spawnPointsDispo[indexSpawnPointListe];
@@ -576,7 +576,7 @@ public class Spawner : MonoBehaviour
 			Vector3 pos = sp.transform.position - this.mJoueur.gameObject.transform.position;
 			Vector3 posNormalized = pos.normalized * distanceSpawnPoints;
 			// Rescales each point to distanceSpawnPoints from the player, keeping its direction.
-			sp.position = posNormalized;
+			sp.position = this.mJoueur.gameObject.transform.position + posNormalized;
 		}
 	}
 
@@ -584,9 +584,9 @@ public class Spawner : MonoBehaviour
 	{
 		Vector3 pos = SpawnPoints[numeroSpawnPoint].transform.position - this.mJoueur.gameObject.transform.position;
 		Vector3 posNormalized = pos.normalized * distanceSpawnPoints;
-		// Unlike placerSpawnPoints, flattens the point to ground height.
+		// Unlike placerSpawnPoints, flattens the point to the player's height.
 		posNormalized.y = 0;
-		SpawnPoints[numeroSpawnPoint].position = posNormalized;
+		SpawnPoints[numeroSpawnPoint].position = this.mJoueur.gameObject.transform.position + posNormalized;
 	}
 
 	public void changeSpeed(float newSpeed)

@@ -79,6 +79,8 @@ public class SurvivalManager : MonoBehaviour
                 deverrouillerReussite();
             }
         }
+        // The spawn coroutine reads the events of the act by its number, now past the last act.
+        StopCoroutine(currentSpawnCoroutine);
         Debug.Log("Fin Act Manager");
     }
 

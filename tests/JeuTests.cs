@@ -251,7 +251,11 @@ public class JeuTests
     {
         Charger("Level1");
         Spawner spawner = Trouver<Spawner>("Spawner");
-        Attendre(() => GameObject.FindGameObjectsWithTag("Enemy").Any());
+        // A break time asking for more enemies than there are spawn points fills them all.
+        spawner.currentEvent = Spawner.EvenementEnCours.BreakTime;
+        spawner.nbreSpawnSimultane = 5;
+        Attendre(() => Actif("BreakTimeButton"));
+        Assert.Equal(4, GameObject.FindGameObjectsWithTag("Enemy").Length);
         spawner.canSpawnEnemies = false;
         Assert.True(spawner.attendreEliminationEnnemis().MoveNext());
         Jouer(() => !GameObject.FindGameObjectsWithTag("Enemy").Any());
