@@ -352,7 +352,7 @@ public class Spawner : MonoBehaviour
 			else
 			{
 				placerSpawnPoint(numSpawnPoint);
-				GameObject enemy = Instantiate(ninjaEnemy, SpawnPoints[numSpawnPoint].position, Quaternion.identity) as GameObject;
+				GameObject enemy = Instantiate(ninjaEnemy, SpawnPoints[numSpawnPoint].position, Quaternion.identity);
 				NinjaEnemyScript enemyScript = enemy.GetComponent<NinjaEnemyScript>();
 				enemyScript.numSpawnPoint = numSpawnPoint;
 				enemyScript.distAffichageButton = distanceAffichageBouton;
@@ -531,7 +531,7 @@ public class Spawner : MonoBehaviour
 
 			for (int i = 0; i < nbreEtoiles; i++)
 			{
-				GameObject starImage = (GameObject)Instantiate(StarImage);
+				GameObject starImage = Instantiate(StarImage);
 				starImage.transform.SetParent(StarsPanel.transform,false);
 
 			}

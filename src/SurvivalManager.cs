@@ -176,7 +176,7 @@ public class SurvivalManager : MonoBehaviour
     IEnumerator afficherScorePanel(int score)
     {
         // Sent before the panel appears; the result is ignored.
-        Social.ReportScore((long)score, "YOUR_LEADERBOARD_ID", (bool success) => {
+        Social.ReportScore(score, "YOUR_LEADERBOARD_ID", (bool success) => {
         });
         yield return new WaitForSeconds(2);
         Debug.Log("Affichage Score");
