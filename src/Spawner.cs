@@ -203,8 +203,7 @@ public class Spawner : MonoBehaviour
 		while (currentEvent == EvenementEnCours.ActionSpawnTour){
 			for (int i = 0; i < SpawnPoints.GetLength(0); i++)
 			{
-				bool spawnSuccess = false;
-				spawnSuccess = instantiateEnemy(i);
+				bool spawnSuccess = instantiateEnemy(i);
 				yield return new WaitForSeconds(minWait);
 				if (!spawnSuccess)
 				{
@@ -323,8 +322,7 @@ public class Spawner : MonoBehaviour
 		int h = secondes / 3600;
 		int m = (secondes % 3600) / 60;
 		int s = (secondes % 3600) % 60;
-		string tempsFormatter = string.Format("{0:D2}:{1:D2}:{2:D2}", h, m, s);
-		return tempsFormatter;
+		return string.Format("{0:D2}:{1:D2}:{2:D2}", h, m, s);
 	}
 
 	private void updateAffScore()
