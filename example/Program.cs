@@ -16,14 +16,19 @@ public static class Program
     public static readonly string[] directions = { "up", "right", "down", "left" };
     public static readonly Vector2[] sens = { Vector2.up, Vector2.right, Vector2.up * -1, Vector2.right * -1 };
 
+    // The scene loads at the end of the first frame and starts in the second, before any input.
+    public static void Charger(string scene)
+    {
+        SceneManager.LoadScene(scene);
+        Host.Frame();
+        Host.Frame();
+    }
+
     public static void Main(string[] args)
     {
         Host.trace = Console.WriteLine;
         Scenes.Enregistrer();
-        SceneManager.LoadScene(args.Length > 0 ? args[0] : "MainMenu");
-        // The scene loads at the end of the first frame and starts in the second, before any input.
-        Host.Frame();
-        Host.Frame();
+        Charger(args.Length > 0 ? args[0] : "MainMenu");
         string ligne;
         while (!Host.quitRequested && (ligne = Console.ReadLine()) != null)
         {

@@ -29,13 +29,6 @@ public class JeuTests
     }
 
     // Loads the scene and runs its first frame (Start).
-    static void Charger(string scene)
-    {
-        SceneManager.LoadScene(scene);
-        Host.Frame();
-        Host.Frame();
-    }
-
     static T Trouver<T>(string nom) => Host.Find(nom).GetComponent<T>();
     static string Texte(string nom) => Trouver<Text>(nom).text;
     static bool Actif(string nom) => Host.Find(nom).activeSelf;
@@ -66,7 +59,7 @@ public class JeuTests
     [Fact]
     public void StrikingEnemiesReachesTheGoalWithStarsAndUnlocksTheNextLevel()
     {
-        Charger("Level1");
+        Program.Charger("Level1");
         Assert.Equal("4", Texte("ObjectifText"));
         Attendre(() => Vulnerables().Any());
         NinjaEnemyScript e = Vulnerables().First();
@@ -81,7 +74,7 @@ public class JeuTests
         Assert.Equal(3, Host.Find("StarsPanel").transform.childCount);
         Assert.Equal(3, PlayerPrefs.GetInt("Level1"));
         Assert.Equal(1, PlayerPrefs.GetInt("Level2"));
-        Charger("MainMenu");
+        Program.Charger("MainMenu");
         Program.Press("Level2");
         Assert.Equal("Level2", SceneManager.GetActiveScene().name);
     }
@@ -89,7 +82,7 @@ public class JeuTests
     [Fact]
     public void AWrongSwipeAndAnEnemyReachingThePlayerEachCostALifeAndTheLastLoses()
     {
-        Charger("Level1");
+        Program.Charger("Level1");
         Attendre(() => Vulnerables().Any());
         Program.Swipe(Enumerable.Range(0, 4).First(d => !Vulnerables().Any(e => e.buttonToHit == d)));
         Assert.Equal(9, Vies);
@@ -104,12 +97,12 @@ public class JeuTests
     [Fact]
     public void TheTimeGoalCountsDownAndWins()
     {
-        Charger("Level2");
+        Program.Charger("Level2");
         Trouver<Spawner>("Spawner").valeurObjectif = 3726;
         Host.Run(1);
         Assert.Equal("01:02:05", Texte("ObjectifText"));
 
-        Charger("Level2");
+        Program.Charger("Level2");
         Assert.Equal("00:00:17", Texte("ObjectifText"));
         Jouer(() => Actif("WinPanel"));
         Assert.Equal("00:00:00", Texte("ObjectifText"));
@@ -119,7 +112,7 @@ public class JeuTests
     [Fact]
     public void OnlyUnlockedLevelsLoadFromTheMenu()
     {
-        Charger("MainMenu");
+        Program.Charger("MainMenu");
         Assert.Equal(new[] { 1, 1, 1, 0, 0 }, Enumerable.Range(1, 5).Select(n => PlayerPrefs.GetInt("Level" + n)));
         Program.Press("Level4");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
@@ -132,7 +125,7 @@ public class JeuTests
     [Fact]
     public void RestartReloadsTheLevelAndReturnGoesToTheMenu()
     {
-        Charger("Level5");
+        Program.Charger("Level5");
         Spawner avant = Trouver<Spawner>("Spawner");
         Program.Call("Spawner", "restart", null);
         Assert.Equal("Level5", SceneManager.GetActiveScene().name);
@@ -144,14 +137,14 @@ public class JeuTests
     [Fact]
     public void SurvivalScoresStrikesAndKeepsTheBestScoreEncoded()
     {
-        Charger("Survival");
+        Program.Charger("Survival");
         Assert.Equal("Act 1", Texte("ActText"));
         Assert.True(Actif("ActPanel"));
         Assert.Equal("00000000", Texte("ObjectifText"));
         Attendre(() => Actif("ScorePanel"));
         Assert.Equal("New HighScore", Texte("ScoreText"));
 
-        Charger("Survival");
+        Program.Charger("Survival");
         Attendre(() => Vulnerables().Any());
         Program.Swipe(Vulnerables().First().buttonToHit);
         // Ceil(1 point x speed 1.0 x distance 4 (1.5) x 2).
@@ -162,7 +155,7 @@ public class JeuTests
         Assert.False(PlayerPrefs.HasKey("BestScore"));
         Assert.Equal(3, SurvivalManager.recupererBestScore());
 
-        Charger("Survival");
+        Program.Charger("Survival");
         Attendre(() => Actif("ScorePanel"));
         Assert.Equal("Score :", Texte("ScoreText"));
         Assert.Equal(3, SurvivalManager.recupererBestScore());
@@ -172,7 +165,7 @@ public class JeuTests
     public void MenuHelpersSetColoursToggleShowAdsAndQuit()
     {
         AdBuddizBinding.adsCached = false;
-        Charger("MainMenu");
+        Program.Charger("MainMenu");
         Program.Call("Cube", "SetRed", "0.5");
         Program.Call("Light", "SetBlue", "0.25");
         Color cube = Trouver<Renderer>("Cube").material.color;
@@ -202,7 +195,7 @@ public class JeuTests
     [Fact]
     public void ACloserButtonMultipliesTheScoreByItsBand()
     {
-        Charger("Survival");
+        Program.Charger("Survival");
         Spawner spawner = Trouver<Spawner>("Spawner");
         int score = 0;
         foreach ((float distance, int points) in new[] { (5f, 2), (4f, 3), (3f, 4), (2f, 5), (1f, 6), (0.5f, 2) })
@@ -218,7 +211,7 @@ public class JeuTests
     [Fact]
     public void OnlyAQuickLongSwipeCountsAlongItsDominantAxis()
     {
-        Charger("Level1");
+        Program.Charger("Level1");
         Attendre(() => Vulnerables().Any());
         NinjaEnemyScript e = Vulnerables().First();
         Vector2 axe = Program.sens[e.buttonToHit];
@@ -236,7 +229,7 @@ public class JeuTests
     public void StarsFollowTheLivesLeftAndOnlyABetterCountIsKept(int viesPerdues, int etoiles)
     {
         PlayerPrefs.SetInt("Level1", 2);
-        Charger("Level1");
+        Program.Charger("Level1");
         for (int i = 0; i < viesPerdues; i++)
         {
             Trouver<Spawner>("Spawner").degatsJoueur();
@@ -249,7 +242,7 @@ public class JeuTests
     [Fact]
     public void AnEnemyGoneFreesItsSpawnPoint()
     {
-        Charger("Level1");
+        Program.Charger("Level1");
         Spawner spawner = Trouver<Spawner>("Spawner");
         // A break time asking for more enemies than there are spawn points fills them all.
         spawner.currentEvent = Spawner.EvenementEnCours.BreakTime;
